@@ -105,10 +105,7 @@ namespace Rewinder.BO
             get
             {
                 const string emptyRepo = @"parent: -1:000000000000 tip (empty repository)";
-                string result = Hg("summary");
-                // Summary runs before Exists, so a folder with no repository usually throws from
-                // Hg here instead of returning true.
-                if (result.Contains(emptyRepo) || !this.Exists)
+                if (!this.Exists || Hg("summary").Contains(emptyRepo))
                 {
                     return true;
                 }
@@ -158,6 +155,7 @@ namespace Rewinder.BO
 
             // init
             Hg("init");
+            this.repositoryDirectory.Refresh();
 
             // mark as hidden
             this.repositoryDirectory.Attributes = FileAttributes.Hidden | FileAttributes.Directory;
@@ -219,7 +217,7 @@ namespace Rewinder.BO
             ObservableCollection<FileRevision> revisions = new ObservableCollection<FileRevision>();
             // The template emits full changeset hashes, one per line; blank lines are skipped so a
             // trailing newline adds no entry. An untracked file yields an empty collection.
-            using (var reader = new StringReader(Hg("log", string.Format(@"--template {{node}}{1} ""{0}""", fileName, Environment.NewLine))))
+            using (var reader = new StringReader(Hg("log", string.Format(@"--template ""{{node}}\n"" ""{0}""", fileName))))
             {
                 string revision;
                 while ((revision = reader.ReadLine()) != null)

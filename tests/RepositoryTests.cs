@@ -51,6 +51,14 @@ namespace Rewinder.Tests
             repository.AddRemove();
             repository.Commit();
             Assert.False(repository.IsEmpty);
+
+            // more output than a pipe holds
+            for (int i = 0; i < 3000; i++)
+            {
+                File.WriteAllText(Path.Combine(folder, "untracked-file-" + i + ".txt"), "");
+            }
+            repository.ProcessTimeout = 30000;
+            Assert.Contains("? untracked-file-2999.txt", repository.Status());
         }
 
         [Fact]

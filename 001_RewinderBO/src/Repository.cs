@@ -275,11 +275,15 @@ namespace Rewinder.BO
             // run process
             using (Process process = Process.Start(psi))
             {
+                // read both pipes while HG runs, so a full pipe can't block it
+                var stdOutput = process.StandardOutput.ReadToEndAsync();
+                var stdError = process.StandardError.ReadToEndAsync();
+
                 // wait for HG to close
                 if (process.WaitForExit(this.processTimeout) == true)
                 {
                     // check output
-                    using (var stdReader = process.StandardOutput)
+                    using (var stdReader = new StringReader(stdOutput.Result))
                     {
                         Console.WriteLine("StandardOutput:");
                         string line = string.Empty;
@@ -292,7 +296,7 @@ namespace Rewinder.BO
                     }
 
                     // check error
-                    using (var errReader = process.StandardError)
+                    using (var errReader = new StringReader(stdError.Result))
                     {
                         Console.WriteLine("StandardError:");
                         string errorResult = string.Empty;
@@ -315,16 +319,14 @@ namespace Rewinder.BO
                 else
                 {
                     //If the proccess timed out
+                    process.Kill();
                     throw new RepositoryException("Timeout while waiting for command to complete.");
                 }
             }
 
             Console.WriteLine("End: " + DateTime.Now);
             Console.WriteLine();
-            // Lines were already rejoined with Environment.NewLine above, so on Windows this turns
-            // each "\r\n" into "\r\r\n"; callers reading with ReadLine see extra blank lines,
-            // which is why GetRevisionHistory skips them.
-            return result.Replace("\n", Environment.NewLine); // sometimes HG uses \n instead of \r\n
+            return result;
         }
     }
 }

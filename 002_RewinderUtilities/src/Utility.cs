@@ -63,6 +63,7 @@ namespace Rewinder.Utilities
             // after that, File.Move throws.
             for (int tries = 0; File.Exists(newFileName) && tries < 10; tries++)
             {
+                File.Delete(tempFileName);
                 tempFileName = Path.GetTempFileName();
                 newFileName = Path.ChangeExtension(tempFileName, extension);
             }
